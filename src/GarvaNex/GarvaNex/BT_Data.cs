@@ -1,0 +1,8 @@
+namespace GarvaNex
+{
+    public struct BT
+    {   
+        public int Mode;
+        public int Password;
+    };
+}

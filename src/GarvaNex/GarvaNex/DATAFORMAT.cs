@@ -1,0 +1,10 @@
+namespace GarvaNex
+{
+    public struct DATAFORMAT
+    {
+        public int coding;
+        public int alarm;
+        public int nbit;
+        public int filter;
+    };
+}

@@ -1,0 +1,10 @@
+namespace GarvaNex
+{
+    public struct HW
+    {
+        public int AutoDetection;
+        public int BalluffBit;
+        public int MTSminPeak;
+        public int BalluffminPeak;
+    };
+}
