@@ -1,0 +1,9 @@
+namespace GarvaNex
+{
+    public static class CMD
+    {
+        public const byte ack = (byte)SERCMD.ACK;
+        public const byte CR = (byte)SERCMD.TERMINATOR;
+        public const byte AT = (byte)'@';
+    };
+}
