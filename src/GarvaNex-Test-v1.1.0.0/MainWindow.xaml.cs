@@ -972,7 +972,7 @@ namespace GarvaNex
                     comport.Write("W@PROG\r");
                     Thread.Sleep(10);
                 }
-                catch (System.InvalidCastException)
+                catch (System.InvalidOperationException)
                 {
                 }
             }
@@ -1505,9 +1505,9 @@ namespace GarvaNex
         {
             if (Skip == false)
             {
-                RestartApplication();
                 comport.Write("R|\r");
                 Thread.Sleep(200);
+                RestartApplication();
                 Process app = new Process();
                 app.StartInfo.WorkingDirectory = Environment.CurrentDirectory;
                 app.StartInfo.FileName = Environment.CurrentDirectory + "\\STMicroelectronics flash loader.exe";
