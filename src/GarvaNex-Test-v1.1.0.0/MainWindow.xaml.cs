@@ -102,7 +102,10 @@ namespace GarvaNex
             headerContents.Text = "Position = 0.00";
             headerContents.HorizontalAlignment = System.Windows.HorizontalAlignment.Left;
             chartHeader.Content = headerContents;
-            plotter.Children.Add(chartHeader);
+            if (!plotter.Children.Contains(chartHeader))
+            {
+                plotter.Children.Add(chartHeader);
+            }
 
             for (int i = 0; i < animatedX.Length; i++)
             {
