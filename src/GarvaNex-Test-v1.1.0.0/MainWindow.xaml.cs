@@ -501,7 +501,7 @@ namespace GarvaNex
                         lbl_ThresholdPeak.Content = code + " V";
                         break;
                     case EEPROMData.AD_VCC:
-                        lbl_InputVoltage.Content = Convert.ToString(VCCCounts);
+                        lbl_InputVoltage.Content = code + " V";
                         break;
                     case EEPROMData.AD_THRESHOLD:
                         lbl_ThresholdPWM.Content = code + " V";
@@ -540,7 +540,7 @@ namespace GarvaNex
             Int32 ctime;
             ctime = (sensorParameter.cycletime) / 4;
             sensors.Add(new SensorData("CYCLETIME:", ctime.ToString() + " µs"));
-            sensors.Add(new SensorData("LENGTH:", sensorParameter.length.ToString() + " mm"));
+            sensors.Add(new SensorData("LENGTH:", (sensorParameter.length / 1000).ToString() + " mm"));
             if (sensorParameter.bt.Mode == 1)
             {
                 sensors.Add(new SensorData("Bluetooth®:",rdbtn_BTEnable.Content.ToString()));
@@ -551,10 +551,10 @@ namespace GarvaNex
                 sensors.Add(new SensorData("Bluetooth®:", rdbtn_BTDisable.Content.ToString()));
             }
 
-            txb_LowVoltage.Text = sensorParameter.alarm.voltagelow.ToString();
-            txb_HighVoltage.Text = sensorParameter.alarm.voltagehigh.ToString();
-            txb_HighThresholdLevel.Text = sensorParameter.alarm.thresholdhigh.ToString();
-            txb_LowThresholdLevel.Text = sensorParameter.alarm.thresholdlow.ToString();
+            txb_LowVoltage.Text = ((double)sensorParameter.alarm.voltagelow / 10) + " V";
+            txb_HighVoltage.Text = ((double)sensorParameter.alarm.voltagehigh / 10) + " V";
+            txb_HighThresholdLevel.Text = ((double)sensorParameter.alarm.thresholdhigh / 10) + " V";
+            txb_LowThresholdLevel.Text = ((double)sensorParameter.alarm.thresholdlow / 10) + " V";
             txb_UpdateTime.Text = sensorParameter.alarm.updateinterval.ToString();
         }
         private void port_DataReceived(object sender, SerialDataReceivedEventArgs e)
@@ -573,7 +573,7 @@ namespace GarvaNex
                 B = comport.ReadByte();
                 bbData[counter] = (byte)B;
                 counter++;
-                if (B == CMD.ack || B == CMD.ack)
+                if (B == CMD.ack || B == CMD.nak)
                 {
                     do
                     {
@@ -828,6 +828,7 @@ namespace GarvaNex
         private void ComPortTimer_Tick(object sender, EventArgs e)
         {
             dispatcherTimer.Stop();
+            ComPortTimer.Stop();
             System.Windows.MessageBox.Show("No OBMENO Sensor connected to the selected:" + comport.PortName + "\r Please Select a new COM Port", "Information", System.Windows.MessageBoxButton.OK, System.Windows.MessageBoxImage.Exclamation);
             canvas_Wait.Visibility = Visibility.Hidden;
             txtConInfo.Text = "Please select new COM Port";
@@ -1008,6 +1009,7 @@ namespace GarvaNex
                 }
                 catch (Exception)
                 {
+                    System.Windows.MessageBox.Show("Invalid Data", "Exception!", System.Windows.MessageBoxButton.OK, MessageBoxImage.Exclamation);
                 }
             }
         }
@@ -1374,7 +1376,7 @@ namespace GarvaNex
             {
                 Item0.Text = "COM Port DEMO.";
             }
-            return true;
+            return comport.IsOpen;
         }
         private void btn_openCOMPORT_Click(object sender, RoutedEventArgs e)
         {
@@ -1389,6 +1391,7 @@ namespace GarvaNex
                 System.Threading.Thread.Sleep(MAXCOUNT);
                 comport.RtsEnable = false;
                 SendProg();
+                dispatcherTimer.Tick -= new EventHandler(dispatcherTimer_Tick);
                 dispatcherTimer.Tick += new EventHandler(dispatcherTimer_Tick);
                 dispatcherTimer.Interval = new TimeSpan(0, 0, 0, 0, 50);
                 dispatcherTimer.Start();
@@ -1422,6 +1425,7 @@ namespace GarvaNex
             {
                 if (!ContinuouslyTimer.IsEnabled)
                 {
+                    ContinuouslyTimer.Tick -= new EventHandler(ContinuouslyTimer_Tick);
                     ContinuouslyTimer.Tick += new EventHandler(ContinuouslyTimer_Tick);
                     ContinuouslyTimer.Interval = new TimeSpan(0, 0, 0, 0, 20);
                     ContinuouslyTimer.Start();
@@ -1510,7 +1514,7 @@ namespace GarvaNex
             {
                 comport.Write("R|\r");
                 Thread.Sleep(200);
-                RestartApplication();
+                comport.Close();
                 Process app = new Process();
                 app.StartInfo.WorkingDirectory = Environment.CurrentDirectory;
                 app.StartInfo.FileName = Environment.CurrentDirectory + "\\STMicroelectronics flash loader.exe";
@@ -1561,6 +1565,7 @@ namespace GarvaNex
                         break;
                 }
             }
+            Sensor_Reader.Close();
             FlowDocReader2.Document.Blocks.Add(list);
         }
         private void MenuItem_Click(object sender, RoutedEventArgs e)
@@ -1877,6 +1882,7 @@ namespace GarvaNex
                 }
                 catch (Exception)
                 {
+                    Local_SR.Close();
                     System.Windows.MessageBox.Show("Invalid File", "Exception!", System.Windows.MessageBoxButton.OK, MessageBoxImage.Exclamation);
                 }
             }
@@ -1926,6 +1932,10 @@ namespace GarvaNex
         }
         private void btn_SaveSecure_Click(object sender, RoutedEventArgs e)
         {
+            if (Skip == true)
+            {
+                return;
+            }
             if (rdbtn_1Stages.IsChecked == true)
             {
                 write((byte)EEPROMData.chargepump, 0);
