@@ -594,14 +594,14 @@ namespace GarvaNex
                     }
                     break;
                 }
-            } while (bbData[counter] != 13 && counter != 7);
+            } while (bbData[counter] != CMD.CR && counter != 7);
 
-            if (bbData[0] == 6)
+            if (bbData[0] == CMD.ack)
             {
                 var ByteReceivedDelegate = new ByteReceived(OnByteReceived);
                 this.Dispatcher.BeginInvoke(ByteReceivedDelegate, "ACK");
             }
-            else if (bbData[0] == 21)
+            else if (bbData[0] == CMD.nak)
             {
                 var ByteReceivedDelegate = new ByteReceived(OnByteReceived);
                 this.Dispatcher.BeginInvoke(ByteReceivedDelegate, "NAK");
@@ -983,7 +983,7 @@ namespace GarvaNex
         }
         private void btn_read_Click(object sender, RoutedEventArgs e)
         {
-            SendData((byte)'R', (byte)cmb_adress.SelectedIndex);
+            SendData((byte)SERCMD.READ, (byte)cmb_adress.SelectedIndex);
         }
         private void btn_write_Click(object sender, RoutedEventArgs e)
         {
@@ -1020,7 +1020,7 @@ namespace GarvaNex
             cdata[1] = (byte)data[2];
             cdata[2] = (byte)data[1];
             cdata[3] = (byte)data[0];
-            SendData((byte)'W', adr, cdata);
+            SendData((byte)SERCMD.WRITE, adr, cdata);
         }
         private void write(byte adr, int val)
         {
@@ -1031,13 +1031,13 @@ namespace GarvaNex
             cdata[2] = (byte)(input >> 16);
             cdata[3] = (byte)(input >> 24);
 
-            SendData((byte)'W', adr, cdata);
+            SendData((byte)SERCMD.WRITE, adr, cdata);
         }
         private void btn_save_Click(object sender, RoutedEventArgs e)
         {
             if (Skip == false)
             {
-                SendData((byte)'S', 0);
+                SendData((byte)SERCMD.SAVE, 0);
             }
         }
         private string StringToHex(string Hexstring)
@@ -1227,7 +1227,7 @@ namespace GarvaNex
                 this.Dispatcher.Invoke(updProgress, System.Windows.Threading.DispatcherPriority.Background, new object[] { ProgressBar.ValueProperty, vprogress });
                 vprogress = 0;
                 System.Threading.Thread.Sleep(10);
-                SendData((byte)'S', 0);
+                SendData((byte)SERCMD.SAVE, 0);
                 readAllSensorData();
                 updateGUI(); 
                 this.Dispatcher.Invoke(updProgress, System.Windows.Threading.DispatcherPriority.Background, new object[] { ProgressBar.ValueProperty, vprogress });
@@ -1319,7 +1319,7 @@ namespace GarvaNex
                 for (byte i = 0; i <= NumParameters; i++)
                 {
                     isSend = false;
-                    SendData((byte)'R', i);
+                    SendData((byte)SERCMD.READ, i);
                     Thread.Sleep(10);
                     if (this.tbc_Window.SelectedIndex == 0)
                     {
@@ -1473,7 +1473,7 @@ namespace GarvaNex
                 MessageBoxResult result = System.Windows.MessageBox.Show("Are you sure you want to reload the Factory Parameters?", "Information", MessageBoxButton.YesNo, MessageBoxImage.Question);
                 if ((result == MessageBoxResult.Yes) && (Skip == false))
                 {
-                    SendData((byte)'L', 0);
+                    SendData((byte)SERCMD.RELOAD_PARA, 0);
                     RestartApplication();
                 }
             }
@@ -1482,14 +1482,14 @@ namespace GarvaNex
         {
             if (Skip == false)
             {
-                SendData((byte)'F', 0);
+                SendData((byte)SERCMD.SAVE_FACTORY, 0);
             }
         }
         private void btn_SaveAsUser_Click(object sender, RoutedEventArgs e)
         {
             if (Skip == false)
             {
-                SendData((byte)'S', 0);
+                SendData((byte)SERCMD.SAVE, 0);
             }
         }
         private void btn_reset_Click(object sender, RoutedEventArgs e)
@@ -1524,7 +1524,7 @@ namespace GarvaNex
         }
         private void btn_reloadPara_Click_1(object sender, RoutedEventArgs e)
         {
-            SendData((byte)'L', 0);
+            SendData((byte)SERCMD.RELOAD_PARA, 0);
         }
         private void MenuItem_ExpertReport_Click(object sender, RoutedEventArgs e)
         {
