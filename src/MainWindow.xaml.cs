@@ -110,7 +110,7 @@ namespace GarvaNex
             for (int i = 0; i < animatedX.Length; i++)
             {
                 animatedX[i] = i;
-                animatedY[i] = System.Convert.ToDouble((String)lbl_Position.Content); ;
+                animatedY[i] = System.Convert.ToDouble((String)lbl_Position.Content);
             }
 
             EnumerableDataSource<double> temperatureX = new EnumerableDataSource<double>(animatedX);
@@ -142,7 +142,7 @@ namespace GarvaNex
         }
         private void OnByteReceived(string code)
         {
-            richTextBox1.AppendText(code.ToString() + "\r");
+            richTextBox1.AppendText(code + "\r");
         }
         private void OnDataReceived(string code, byte cmd)
         {
@@ -151,9 +151,9 @@ namespace GarvaNex
                 //Increase or Decrease Position
                 try
                 {
-                    if(System.Convert.ToInt32(code) == Convert.ToInt32(sensorParameter.ssi.errordata))
+                    if(System.Convert.ToInt32(code) == sensorParameter.ssi.errordata)
                     {
-                        lbl_Position.Content = Convert.ToString(System.Convert.ToInt32(sensorParameter.ssi.errordata));
+                        lbl_Position.Content = Convert.ToString(sensorParameter.ssi.errordata);
                     }
                     else
                     {
@@ -164,7 +164,7 @@ namespace GarvaNex
                     if (tbc_Window.SelectedIndex == 2) // Plotter Tab
                     {
                         Array.Copy(animatedY, 1, animatedY, 0, animatedY.Length - 1);
-                        animatedY[animatedY.Length - 1] = System.Convert.ToDouble((String)lbl_Position.Content); ;
+                        animatedY[animatedY.Length - 1] = System.Convert.ToDouble((String)lbl_Position.Content);
                         animatedDataSource.RaiseDataChanged();
                         headerContents.Text = string.Format("Position = {0:N2}",lbl_Position.Content);
                     }
@@ -176,7 +176,7 @@ namespace GarvaNex
             }
             else
             {
-                richTextBox1.AppendText(code.ToString() + "\r");
+                richTextBox1.AppendText(code + "\r");
                 richTextBox1.ScrollToEnd();
                 switch ((EEPROMData)cmd)
                 {
@@ -191,7 +191,7 @@ namespace GarvaNex
                     case EEPROMData.gradient:
                         sensorParameter.gradient = Convert.ToInt32(code);
                         txb_Gradient.Text = Convert.ToString(sensorParameter.gradient);
-                        sensors.Add(new SensorData("GRADIENT:", ((sensorParameter.gradient).ToString()) + " cm/s"));
+                        sensors.Add(new SensorData("GRADIENT:", sensorParameter.gradient.ToString() + " cm/s"));
                         break;
                     case EEPROMData.chargepump:
                         sensorParameter.chargepump = Convert.ToInt32(code);
@@ -210,15 +210,11 @@ namespace GarvaNex
                         break;
                     case EEPROMData.cycletime:
                         sensorParameter.cycletime = Convert.ToInt32(code);
-                        Int32 ctime; ;
-                        ctime = (sensorParameter.cycletime) / 4;
-                        sensors.Add(new SensorData("CYCLETIME:", ctime.ToString() + " µs"));
+                        sensors.Add(new SensorData("CYCLETIME:", (sensorParameter.cycletime / 4).ToString() + " µs"));
                         break;
                     case EEPROMData.length:
                         sensorParameter.length = Convert.ToInt32(code);
-                        Int32 len;
-                        len = (sensorParameter.length) / 1000;
-                        txb_Length.Text = Convert.ToString(len);
+                        txb_Length.Text = Convert.ToString(sensorParameter.length / 1000);
                         sensors.Add(new SensorData("LENGTH:", sensorParameter.length.ToString() + " µm"));
                         break;
                     case EEPROMData.length_inverse:
@@ -238,41 +234,40 @@ namespace GarvaNex
                         txb_ThresholdMultiplier.Text = sensorParameter.thresholdmulti.ToString()+"%";
                         break;
                     case EEPROMData.modelnumber1_4:
-                        sensorParameter.modelnumber1_4 = (code.ToString()).Remove(4);
+                        sensorParameter.modelnumber1_4 = code.Remove(4);
                         if (sensorParameter.modelnumber1_4 == "\0\0\0\0")
                         {
                             sensorParameter.modelnumber1_4 = " ";
                         }
                         break;
                     case EEPROMData.modelnumber5_8:
-                        sensorParameter.modelnumber5_8 = (code.ToString()).Remove(4);
+                        sensorParameter.modelnumber5_8 = code.Remove(4);
                         if (sensorParameter.modelnumber5_8 == "\0\0\0\0")
                         {
                             sensorParameter.modelnumber5_8 = " ";
                         }
                         break;
                     case EEPROMData.modelnumber9_12:
-                        sensorParameter.modelnumber9_12 = (code.ToString()).Remove(4);
+                        sensorParameter.modelnumber9_12 = code.Remove(4);
                         if (sensorParameter.modelnumber9_12 == "\0\0\0\0")
                         {
                             sensorParameter.modelnumber9_12 = " ";
                         }
                         break;
                     case EEPROMData.modelnumber13_16:
-                        sensorParameter.modelnumber13_16 = (code.ToString()).Remove(4);
+                        sensorParameter.modelnumber13_16 = code.Remove(4);
                         if (sensorParameter.modelnumber13_16 == "\0\0\0\0")
                         {
                             sensorParameter.modelnumber13_16 = " ";
                         }
                         break;
                     case EEPROMData.modelnumber17_20:
-                        sensorParameter.modelnumber17_20 = (code.ToString()).Substring(0, 3);
+                        sensorParameter.modelnumber17_20 = code.Substring(0, 3);
                         if (sensorParameter.modelnumber17_20 == "\0\0\0")
                         {
                             sensorParameter.modelnumber17_20 = " ";
                         }
-                        String modelnumber = sensorParameter.modelnumber1_4 + sensorParameter.modelnumber5_8 + sensorParameter.modelnumber9_12 + sensorParameter.modelnumber13_16 + sensorParameter.modelnumber17_20;
-                        lbl_Model.Content = modelnumber;
+                        lbl_Model.Content = sensorParameter.modelnumber1_4 + sensorParameter.modelnumber5_8 + sensorParameter.modelnumber9_12 + sensorParameter.modelnumber13_16 + sensorParameter.modelnumber17_20;
                         break;
                     case EEPROMData.scalefactor:
                         sensorParameter.ssi.scalefactor = Convert.ToInt32(code);
@@ -534,12 +529,8 @@ namespace GarvaNex
             sensors.Clear();
             sensors.Add(new SensorData("FIRMWARE:", sensorParameter.firmware.ToString()));
             sensors.Add(new SensorData("SERIALNUMBER:", sensorParameter.serialnumber.ToString()));
-            double gradient;
-            gradient = (double)sensorParameter.gradient / 100;
-            sensors.Add(new SensorData("GRADIENT:", gradient.ToString()+ " m/s"));
-            Int32 ctime;
-            ctime = (sensorParameter.cycletime) / 4;
-            sensors.Add(new SensorData("CYCLETIME:", ctime.ToString() + " µs"));
+            sensors.Add(new SensorData("GRADIENT:", ((double)sensorParameter.gradient / 100).ToString()+ " m/s"));
+            sensors.Add(new SensorData("CYCLETIME:", (sensorParameter.cycletime / 4).ToString() + " µs"));
             sensors.Add(new SensorData("LENGTH:", (sensorParameter.length / 1000).ToString() + " mm"));
             if (sensorParameter.bt.Mode == 1)
             {
@@ -684,7 +675,7 @@ namespace GarvaNex
                     case EEPROMData.AD_PeakThreshold:
                         strData = string.Format("{0:X2}{1:X2}{2:X2}{3:X2}", bbData[2], bbData[3], bbData[4], bbData[5]);
                         UInt32 iData4 = System.Convert.ToUInt32(strData, 16);
-                        double dataVCC = (double)iData4 * LSB/1000;
+                        double dataVCC = iData4 * LSB/1000;
                         var dataReceivedVCCDelegate = new DataReceived(OnDataReceived);
                         this.Dispatcher.BeginInvoke(dataReceivedVCCDelegate, Math.Round(dataVCC, 2).ToString(), bbData[1]);
                         break;
@@ -692,7 +683,7 @@ namespace GarvaNex
                         strData = string.Format("{0:X2}{1:X2}{2:X2}{3:X2}", bbData[2], bbData[3], bbData[4], bbData[5]);
                         UInt32 iData5 = System.Convert.ToUInt32(strData, 16);
                         VCCCounts = iData5;
-                        double dataVCC1 = (double)iData5 * LSB / 1000 * 8.7;
+                        double dataVCC1 = iData5 * LSB / 1000 * 8.7;
                         var dataReceivedVCC1Delegate = new DataReceived(OnDataReceived);
                         this.Dispatcher.BeginInvoke(dataReceivedVCC1Delegate, Math.Round(dataVCC1, 2).ToString(), bbData[1]);
                         break;
@@ -700,7 +691,7 @@ namespace GarvaNex
                         strData = string.Format("{0:X2}{1:X2}{2:X2}{3:X2}", bbData[2], bbData[3], bbData[4], bbData[5]);
                         UInt32 iData6 = System.Convert.ToUInt32(strData, 16);
                         TempCounts = iData6;
-                        double DataTemp = (double)((((double)Vref25 - iData6) * 100) / SLOPE) + V25_REF_TEMP;
+                        double DataTemp = ((((double)Vref25 - iData6) * 100) / SLOPE) + V25_REF_TEMP;
                         var DataReceivedTempDelegate = new DataReceived(OnDataReceived);
                         this.Dispatcher.BeginInvoke(DataReceivedTempDelegate, Math.Round(DataTemp,2).ToString() , bbData[1]);
                         break;
@@ -711,7 +702,7 @@ namespace GarvaNex
                     case EEPROMData.modelnumber17_20:
                         for (int i = 2; i < 7; i++)
                         {
-                            strData = strData + Convert.ToString((char)System.Convert.ToInt32(bbData[i].ToString("X2"), 16));
+                            strData = strData + (char)bbData[i];
                         }
                         var dataReceivedModelDelegate = new DataReceived(OnDataReceived);
                         this.Dispatcher.BeginInvoke(dataReceivedModelDelegate, strData, bbData[1]);
@@ -840,9 +831,9 @@ namespace GarvaNex
         }
         private void calculateCT()
         {
-            if ("" != txb_Length.Text.ToString())
+            if ("" != txb_Length.Text)
             {
-                ilength = Convert.ToInt32(txb_Length.Text.ToString());
+                ilength = Convert.ToInt32(txb_Length.Text);
             }
 
             if ((ilength > 0) && (ilength <= 299))
@@ -859,13 +850,13 @@ namespace GarvaNex
             }
             CTAsync = Convert.ToInt16((ctasync / 4.0) + 0.5);
             CTAsyncProg = CTAsync * 4;
-            lbl_CycleTimeAsync.Content = Convert.ToString(CTAsync + "µs");
+            lbl_CycleTimeAsync.Content = CTAsync + "µs";
             lbl_CycleTimeProgAsync.Content = Convert.ToString(CTAsyncProg);
 
             ctsync = ((ilength * 1000) / 668.0) + 208;
             CTSync = Convert.ToInt16((ctsync / 4.0) + 0.5);
             CTSyncProg = CTSync * 4;
-            lbl_CycleTimeSync.Content = Convert.ToString(CTSync + "µs");
+            lbl_CycleTimeSync.Content = CTSync + "µs";
             lbl_CycleTimeProgSync.Content = Convert.ToString(CTSyncProg);
 
             if (ilength <=440)
@@ -887,9 +878,9 @@ namespace GarvaNex
             int gradient = 0;
             int scalefactor = 0;
 
-            if ("" != txb_Gradient.Text.ToString())
+            if ("" != txb_Gradient.Text)
             {
-                gradient = Convert.ToInt32(txb_Gradient.Text.ToString());
+                gradient = Convert.ToInt32(txb_Gradient.Text);
             }
             double sf = gradient * 4096 / 100.0;
             scalefactor = Convert.ToInt32(Math.Round(sf));
@@ -1003,7 +994,7 @@ namespace GarvaNex
                             write(Convert.ToByte(cmb_adress.SelectedIndex), chars);
                             break;
                         default:
-                            write(Convert.ToByte(cmb_adress.SelectedIndex), Convert.ToInt32(txb_data.Text.ToString()));
+                            write(Convert.ToByte(cmb_adress.SelectedIndex), Convert.ToInt32(txb_data.Text));
                             break;
                     }
                 }
@@ -1025,11 +1016,10 @@ namespace GarvaNex
         private void write(byte adr, int val)
         {
             byte[] cdata = new byte[4];
-            int input = val;
-            cdata[0] = (byte)input;
-            cdata[1] = (byte)(input >> 8);
-            cdata[2] = (byte)(input >> 16);
-            cdata[3] = (byte)(input >> 24);
+            cdata[0] = (byte)val;
+            cdata[1] = (byte)(val >> 8);
+            cdata[2] = (byte)(val >> 16);
+            cdata[3] = (byte)(val >> 24);
 
             SendData((byte)SERCMD.WRITE, adr, cdata);
         }
@@ -1298,7 +1288,7 @@ namespace GarvaNex
             byte[] comBuffer = new byte[msg.Length / 2];
             for (int i = 0; i < msg.Length; i += 2)
             {
-                comBuffer[i / 2] = (byte)Convert.ToByte(msg.Substring(i, 2), 16);
+                comBuffer[i / 2] = Convert.ToByte(msg.Substring(i, 2), 16);
             }
             return comBuffer;
         }
@@ -1576,19 +1566,11 @@ namespace GarvaNex
                 tx_RepVersion.Text = "Version: " + this.Version;
                 tx_RepSerialNum.Text = sensorParameter.serialnumber.ToString();
 
-                String strMod;
-                strMod = sensorParameter.modelnumber1_4 + sensorParameter.modelnumber5_8 + sensorParameter.modelnumber9_12 + sensorParameter.modelnumber13_16 + sensorParameter.modelnumber17_20;
-                tx_RepModel.Text = strMod;
+                tx_RepModel.Text = sensorParameter.modelnumber1_4 + sensorParameter.modelnumber5_8 + sensorParameter.modelnumber9_12 + sensorParameter.modelnumber13_16 + sensorParameter.modelnumber17_20;
                 tx_RepFirmware.Text = sensorParameter.firmware.ToString();
-                double gradient;
-                gradient = (double)sensorParameter.gradient / 100;
-                tx_RepGradient.Text = gradient.ToString()+ " m/s";
-                Int32 len;
-                len = (sensorParameter.length) / 1000;
-                tx_RepLength.Text = len.ToString() + " mm";
-                Int32 ctime;
-                ctime = (sensorParameter.cycletime) / 4;
-                tx_RepCycleTime.Text = ctime.ToString() + " µs";
+                tx_RepGradient.Text = ((double)sensorParameter.gradient / 100).ToString()+ " m/s";
+                tx_RepLength.Text = (sensorParameter.length / 1000).ToString() + " mm";
+                tx_RepCycleTime.Text = (sensorParameter.cycletime / 4).ToString() + " µs";
                 tx_RepScale.Text = sensorParameter.ssi.scalefactor.ToString();
                 if (sensorParameter.chargepump == 0)
                 {
@@ -1611,9 +1593,7 @@ namespace GarvaNex
                 {
                     tx_RepBTMode.Text = "Disable";
                 }
-                String strAdd;
-                strAdd = sensorParameter.bt_adress.Address_h.ToString() + sensorParameter.bt_adress.Address_l.ToString();
-                tx_RepBTAddress.Text = strAdd;
+                tx_RepBTAddress.Text = sensorParameter.bt_adress.Address_h.ToString() + sensorParameter.bt_adress.Address_l.ToString();
                 if (sensorParameter.ssi.dataformat.coding == 0)
                 {
                     tx_RepFormat.Text = "Binary";
@@ -1622,12 +1602,8 @@ namespace GarvaNex
                 {
                     tx_RepFormat.Text = "Gray";
                 }
-                Int32 dl;
-                dl = sensorParameter.ssi.dataformat.nbit;
-                tx_RepDataLenght.Text = dl.ToString()+ " bits";
-                Int32 res;
-                res = sensorParameter.ssi.resolution;
-                tx_RepResolution.Text = res.ToString() + " µm";
+                tx_RepDataLenght.Text = sensorParameter.ssi.dataformat.nbit.ToString()+ " bits";
+                tx_RepResolution.Text = sensorParameter.ssi.resolution.ToString() + " µm";
                 if (sensorParameter.ssi.measmode.mode == 0)
                 {
                     tx_RepMeasMode.Text = "Asynchron";
