@@ -113,11 +113,11 @@ namespace GarvaNex
                 animatedY[i] = System.Convert.ToDouble((String)lbl_Position.Content);
             }
 
-            EnumerableDataSource<double> temperatureX = new EnumerableDataSource<double>(animatedX);
-            temperatureX.SetXMapping(x => x);
+            EnumerableDataSource<double> xDataSource = new EnumerableDataSource<double>(animatedX);
+            xDataSource.SetXMapping(x => x);
             animatedDataSource = new EnumerableDataSource<double>(animatedY);
             animatedDataSource.SetYMapping(y => y);
-            plotter.AddLineGraph(new CompositeDataSource(temperatureX, animatedDataSource),new System.Windows.Media.Pen(System.Windows.Media.Brushes.Black, 1),new PenDescription(" "));
+            plotter.AddLineGraph(new CompositeDataSource(xDataSource, animatedDataSource),new System.Windows.Media.Pen(System.Windows.Media.Brushes.Black, 1),new PenDescription(" "));
             plotter.FitToView();
             plotter.Legend.Visibility = System.Windows.Visibility.Hidden;
         }
@@ -644,54 +644,54 @@ namespace GarvaNex
                     case EEPROMData.AD_Slope:
                         //Default Case
                         strData = string.Format("{0:X2}{1:X2}{2:X2}{3:X2}", bbData[2], bbData[3], bbData[4], bbData[5]);
-                        UInt32 iData2 = System.Convert.ToUInt32(strData, 16);
+                        UInt32 parameterData = System.Convert.ToUInt32(strData, 16);
                         var dataReceivedDefaultDelegate = new DataReceived(OnDataReceived);
-                        this.Dispatcher.BeginInvoke(dataReceivedDefaultDelegate, iData2.ToString(), bbData[1]);
+                        this.Dispatcher.BeginInvoke(dataReceivedDefaultDelegate, parameterData.ToString(), bbData[1]);
                         break;
                     case EEPROMData.VCCRef:
                     case EEPROMData.SLOPE:
                     case EEPROMData.Magnet_Type:
                         //Default Case
                         strData = string.Format("{0:X2}{1:X2}{2:X2}{3:X2}", bbData[2], bbData[3], bbData[4], bbData[5]);
-                        UInt32 iData8 = System.Convert.ToUInt32(strData, 16);
+                        UInt32 magnetData = System.Convert.ToUInt32(strData, 16);
                         var dataReceivedMagnetDelegate = new DataReceived(OnDataReceived);
-                        this.Dispatcher.BeginInvoke(dataReceivedMagnetDelegate, iData8.ToString(), bbData[1]);
+                        this.Dispatcher.BeginInvoke(dataReceivedMagnetDelegate, magnetData.ToString(), bbData[1]);
                         break;
                     case EEPROMData.V25:
                         strData = string.Format("{0:X2}{1:X2}{2:X2}{3:X2}", bbData[2], bbData[3], bbData[4], bbData[5]);
-                        UInt32 iDataV = System.Convert.ToUInt32(strData, 16);
-                        Vref25 = iDataV;
+                        UInt32 v25Counts = System.Convert.ToUInt32(strData, 16);
+                        Vref25 = v25Counts;
                         var dataReceivedVref_25Delegate = new DataReceived(OnDataReceived);
-                        this.Dispatcher.BeginInvoke(dataReceivedVref_25Delegate, iDataV.ToString(), bbData[1]);
+                        this.Dispatcher.BeginInvoke(dataReceivedVref_25Delegate, v25Counts.ToString(), bbData[1]);
                         break;
                     case EEPROMData.AVG_Slope:
                         strData = string.Format("{0:X2}{1:X2}{2:X2}{3:X2}", bbData[2], bbData[3], bbData[4], bbData[5]);
-                        UInt32 iData3 = System.Convert.ToUInt32(strData, 16);
-                        SLOPE = iData3;
+                        UInt32 slopeCounts = System.Convert.ToUInt32(strData, 16);
+                        SLOPE = slopeCounts;
                         var dataReceivedAVG_slopeDelegate = new DataReceived(OnDataReceived);
-                        this.Dispatcher.BeginInvoke(dataReceivedAVG_slopeDelegate, iData3.ToString(), bbData[1]);
+                        this.Dispatcher.BeginInvoke(dataReceivedAVG_slopeDelegate, slopeCounts.ToString(), bbData[1]);
                         break;
                     case EEPROMData.AD_THRESHOLD:
                     case EEPROMData.AD_PeakThreshold:
                         strData = string.Format("{0:X2}{1:X2}{2:X2}{3:X2}", bbData[2], bbData[3], bbData[4], bbData[5]);
-                        UInt32 iData4 = System.Convert.ToUInt32(strData, 16);
-                        double dataVCC = iData4 * LSB/1000;
-                        var dataReceivedVCCDelegate = new DataReceived(OnDataReceived);
-                        this.Dispatcher.BeginInvoke(dataReceivedVCCDelegate, Math.Round(dataVCC, 2).ToString(), bbData[1]);
+                        UInt32 thresholdCounts = System.Convert.ToUInt32(strData, 16);
+                        double dataThreshold = thresholdCounts * LSB/1000;
+                        var dataReceivedThresholdDelegate = new DataReceived(OnDataReceived);
+                        this.Dispatcher.BeginInvoke(dataReceivedThresholdDelegate, Math.Round(dataThreshold, 2).ToString(), bbData[1]);
                         break;
                     case EEPROMData.AD_VCC:
                         strData = string.Format("{0:X2}{1:X2}{2:X2}{3:X2}", bbData[2], bbData[3], bbData[4], bbData[5]);
-                        UInt32 iData5 = System.Convert.ToUInt32(strData, 16);
-                        VCCCounts = iData5;
-                        double dataVCC1 = iData5 * LSB / 1000 * 8.7;
-                        var dataReceivedVCC1Delegate = new DataReceived(OnDataReceived);
-                        this.Dispatcher.BeginInvoke(dataReceivedVCC1Delegate, Math.Round(dataVCC1, 2).ToString(), bbData[1]);
+                        UInt32 vccCounts = System.Convert.ToUInt32(strData, 16);
+                        VCCCounts = vccCounts;
+                        double dataVCC = vccCounts * LSB / 1000 * 8.7;
+                        var dataReceivedVCCDelegate = new DataReceived(OnDataReceived);
+                        this.Dispatcher.BeginInvoke(dataReceivedVCCDelegate, Math.Round(dataVCC, 2).ToString(), bbData[1]);
                         break;
                     case EEPROMData.AD_uCTemperature:
                         strData = string.Format("{0:X2}{1:X2}{2:X2}{3:X2}", bbData[2], bbData[3], bbData[4], bbData[5]);
-                        UInt32 iData6 = System.Convert.ToUInt32(strData, 16);
-                        TempCounts = iData6;
-                        double DataTemp = ((((double)Vref25 - iData6) * 100) / SLOPE) + V25_REF_TEMP;
+                        UInt32 tempCounts = System.Convert.ToUInt32(strData, 16);
+                        TempCounts = tempCounts;
+                        double DataTemp = ((((double)Vref25 - tempCounts) * 100) / SLOPE) + V25_REF_TEMP;
                         var DataReceivedTempDelegate = new DataReceived(OnDataReceived);
                         this.Dispatcher.BeginInvoke(DataReceivedTempDelegate, Math.Round(DataTemp,2).ToString() , bbData[1]);
                         break;
@@ -709,9 +709,9 @@ namespace GarvaNex
                         break;
                     case EEPROMData.position:
                         strData = string.Format("{0:X2}{1:X2}{2:X2}{3:X2}", bbData[2], bbData[3], bbData[4], bbData[5]);
-                        Int32 iData7 = System.Convert.ToInt32(strData, 16);
-                        var dataReceivedError = new DataReceived(OnDataReceived);
-                        this.Dispatcher.BeginInvoke(dataReceivedError, iData7.ToString(), bbData[1]);
+                        Int32 positionData = System.Convert.ToInt32(strData, 16);
+                        var dataReceivedPositionDelegate = new DataReceived(OnDataReceived);
+                        this.Dispatcher.BeginInvoke(dataReceivedPositionDelegate, positionData.ToString(), bbData[1]);
                         break;
                 }
             }
@@ -1043,10 +1043,10 @@ namespace GarvaNex
         {
             if(Skip == false)
             {
-                saveSettings_Click();
+                saveSettings();
             }
         }
-        private void saveSettings_Click()
+        private void saveSettings()
         {
             if(Skip == false)
             {
@@ -1302,7 +1302,7 @@ namespace GarvaNex
             {
                 double vprogress = 0;
                 progressBar1.Value = 0;
-                UpdateProgressBarDelegate updPprogress = new UpdateProgressBarDelegate(progressBar2.SetValue);
+                UpdateProgressBarDelegate updProgress2 = new UpdateProgressBarDelegate(progressBar2.SetValue);
                 UpdateProgressBarDelegate updProgress = new UpdateProgressBarDelegate(progressBar1.SetValue);
                 sensors.Clear();
                 Thread.Sleep(MAXCOUNT);
@@ -1315,7 +1315,7 @@ namespace GarvaNex
                     {
                         try
                         {
-                            this.Dispatcher.Invoke(updPprogress, System.Windows.Threading.DispatcherPriority.Background, new object[] { ProgressBar.ValueProperty, vprogress });
+                            this.Dispatcher.Invoke(updProgress2, System.Windows.Threading.DispatcherPriority.Background, new object[] { ProgressBar.ValueProperty, vprogress });
                         }
                         catch (System.UnauthorizedAccessException)
                         {
@@ -1852,7 +1852,7 @@ namespace GarvaNex
                         MessageBoxResult result1 = System.Windows.MessageBox.Show("Do you want to save the parameters loaded from the file?", "Information", MessageBoxButton.YesNo, MessageBoxImage.Question);
                         if (result1 == MessageBoxResult.Yes)
                         {
-                            saveSettings_Click();
+                            saveSettings();
                         }
                     }
                 }
