@@ -90,12 +90,12 @@ namespace GarvaNex
         private PARAM_STRUCT sensorParameter;
         private USERSETTINGS_STRUCT UserSettings;
         public int disp_counter;
-        #endregion VARIBLES
+        #endregion VARIABLES
 
         //-------------------------------------------------------------
         #region CONSTRUCTOR
 
-                //Init Chart Plotter
+        //Init Chart Plotter
         private void initChart()
         {
             headerContents.FontSize = 20;
@@ -124,7 +124,7 @@ namespace GarvaNex
 
         public MainWindow()
         {
-                        //Load used settings
+            //Load used settings
             settings.Reload();
             //Init UI
             InitializeComponent();
@@ -1942,7 +1942,7 @@ namespace GarvaNex
         {
             
         }
-        #endregion AUX_EVENT_HANDLERS
+        #endregion FUNCTION_IMPLEMENTATION
 
         private void cmb_port_DropDownClosed(object sender, EventArgs e)
         {
